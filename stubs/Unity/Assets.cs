@@ -271,9 +271,10 @@ namespace UnityEngine
                 if (n["scale"] != null) go.transform.localScale = Vector3.one * (float)n["scale"];
                 if (n["tag"] != null) go.tag = (string)n["tag"];
                 foreach (var c in n["comp"] ?? new JArray()) go.AddComponent(FindType((string)c));
-                foreach (var prop in n.Properties().Where(x => x.Name.Contains('.')))
-                    Set(go, prop.Name, prop.Value, made);
             }
+            for (int i = 0; i < order.Count; i++)
+                foreach (var prop in view.nodes[i].Properties().Where(x => x.Name.Contains('.')))
+                    Set(order[i], prop.Name, prop.Value, made);
             Building = outer;
             if (parent != null) root.transform.SetParent(parent, false);
             if (!Building) foreach (var go in order) foreach (var c in go.components.ToList()) Engine.Added(c);

@@ -108,7 +108,7 @@ namespace UnityEngine
         {
             foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
             bool wasActive = activeInHierarchy;
-            foreach (var c in components.ToArray()) Engine.Removed(c, wasActive);
+            foreach (var c in components.ToArray()) { Engine.Removed(c, wasActive); c.destroyed = true; }
             transform.SetParent(null, false);
             base.DestroyNow();
         }
@@ -160,7 +160,7 @@ namespace UnityEngine
                     m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 methods[key] = m;
             }
-            m?.Invoke(this, null);
+            if (m != null) Engine.Guard(() => m.Invoke(this, null));
         }
     }
 
@@ -278,7 +278,10 @@ namespace UnityEngine
                 if (owner == null || !owner.gameObject.activeInHierarchy) { done = true; return; }
                 if (waitingOn != null || yieldFrame > 0) { if (!Ready()) return; }
                 var top = stack.Peek();
-                if (!top.MoveNext())
+                done = true;
+                bool more = top.MoveNext();
+                done = false;
+                if (!more)
                 {
                     stack.Pop();
                     if (stack.Count == 0) { done = true; return; }

@@ -30,15 +30,26 @@ namespace UnityEngine
             foreach (var b in Live()) if (IsLive(b) && b.started) b.Call("Update");
 
             foreach (var op in operations.Where(o => o.startFrame < Time.frameCount).ToList())
-                if (op.Advance()) { operations.Remove(op); op.Finish(); }
+                Guard(() => { if (op.Advance()) { operations.Remove(op); op.Finish(); } });
 
-            foreach (var d in delayed.Where(d => d.at <= Time.time).ToList()) { delayed.Remove(d); d.action(); }
+            foreach (var d in delayed.Where(d => d.at <= Time.time).ToList()) { delayed.Remove(d); Guard(d.action); }
 
-            foreach (var co in coroutines.ToList()) co.Step();
+            foreach (var co in coroutines.ToList()) Guard(co.Step);
             coroutines.RemoveAll(c => c.done);
 
             foreach (var b in Live()) if (IsLive(b) && b.started) b.Call("LateUpdate");
             Input.EndFrame();
+        }
+
+        /// <summary>As in Unity, an exception is logged and the frame goes on.</summary>
+        internal static void Guard(Action action)
+        {
+            try { action(); }
+            catch (Exception e)
+            {
+                if (e is System.Reflection.TargetInvocationException && e.InnerException != null) e = e.InnerException;
+                Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+            }
         }
 
         static bool IsLive(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;

@@ -1,15 +1,32 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test gets the phone's culture, an empty persistent data folder and a fresh scene.</summary>
+/// <summary>Each test gets the phone's culture, an empty persistent data folder and a fresh scene;
+/// the game server stand-in runs once for all tests on a free port of 127.0.0.1.</summary>
 public abstract class GameTest : IDisposable
 {
+    protected static readonly GameServer Server = StartServer();
     protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    static GameServer StartServer()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var server = new GameServer(port);
+        server.Start();
+        Environment.SetEnvironmentVariable("GAME_HOST_MAP", "levels.example=127.0.0.1:" + port);
+        return server;
+    }
 
     protected GameTest()
     {
@@ -17,7 +34,37 @@ public abstract class GameTest : IDisposable
         culture.DateTimeFormat.LongTimePattern = "H:mm:ss";
         CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = culture;
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
         Engine.Reset();
+    }
+
+    /// <summary>Starts the game as the scene would, after dropping what a new process would not have.</summary>
+    protected static void StartGame()
+    {
+        Engine.Reset();
+        foreach (var name in new[] { "pSDData", "jsonLevelData", "localJsonLevelData" })
+            typeof(PathData).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, null);
+        GuideSyetem.Instance = null;
+        new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
+    }
+
+    /// <summary>Runs frames until the condition holds, for at most that many seconds of game time.</summary>
+    protected static bool RunUntil(Func<bool> condition, float seconds = 20)
+    {
+        for (int i = 0; i < seconds * 30 && !condition(); i++) Engine.Step(1f / 30);
+        return condition();
+    }
+
+    protected static void Run(float seconds) => RunUntil(() => false, seconds);
+
+    /// <summary>Started, with the level list open and every level loaded.</summary>
+    protected static GameWindow StartToLevelList()
+    {
+        StartGame();
+        Assert.True(RunUntil(() => UIManager.GetUI<GameWindow>() != null && UIManager.GetUI<LoadingWindow>() == null
+                                   && PathData.AllJsonLevelData()?.data.Count == 7));
+        Run(0.5f);
+        return UIManager.GetUI<GameWindow>();
     }
 
     public void Dispose()
