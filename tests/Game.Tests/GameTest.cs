@@ -36,6 +36,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
         Engine.Reset();
+        typeof(GlobalEvent).GetMethod("Clear", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
     }
 
     /// <summary>Starts the game as the scene would, after dropping what a new process would not have.</summary>
