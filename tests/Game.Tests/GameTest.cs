@@ -68,6 +68,46 @@ public abstract class GameTest : IDisposable
         return UIManager.GetUI<GameWindow>();
     }
 
+    /// <summary>A returning player, who finished the first-time guide.</summary>
+    protected static void SkipGuide()
+    {
+        foreach (var step in new[] { "Control_1", "Control_2", "ChooseItem", "FindItem", "Control_3" })
+            RecordManager.SaveRecord("GuideRecord", step, true);
+    }
+
+    /// <summary>Presses the card button of the level on the level list and waits for its picture.</summary>
+    protected static PlayWindow OpenLevel(int level)
+    {
+        StartToLevelList().GetGameObject("LevelCard" + (level + 1)).GetComponent<UIBase>().GetButton("Btn_State3").onClick.Invoke();
+        Assert.True(RunUntil(() => UIManager.GetUI<PlayWindow>()?.GetGameObject("Scroll_Item_Content").transform.childCount > 0));
+        Run(1);
+        return UIManager.GetUI<PlayWindow>();
+    }
+
+    /// <summary>One finger down and up at the point, then the wait that tells it from a double tap.</summary>
+    protected static void Tap(Vector2 point, int taps = 1)
+    {
+        for (int i = 0; i < taps; i++)
+        {
+            Input.SetTouches(new Touch { position = point, phase = TouchPhase.Began });
+            Engine.Step(1f / 30);
+            Input.SetTouches(new Touch { position = point, phase = TouchPhase.Ended });
+            Engine.Step(1f / 30);
+        }
+        Run(0.4f);
+    }
+
+    protected static void Tap(GameObject target) => Tap(target.transform.position);
+
+    /// <summary>The sprite names of the items still to find.</summary>
+    protected static string[] ItemsToFind(PlayWindow play)
+    {
+        var content = play.GetGameObject("Scroll_Item_Content").transform;
+        var names = new string[content.childCount];
+        for (int i = 0; i < names.Length; i++) names[i] = content.GetChild(i).GetComponent<UnityEngine.UI.Image>().sprite.name;
+        return names;
+    }
+
     public void Dispose()
     {
         Engine.Reset();

@@ -1,0 +1,86 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class PlayTests : GameTest
+{
+    [Fact]
+    public void FindingAnItemSavesItAndTakesItOffTheListAcrossARestart()
+    {
+        SkipGuide();
+        var play = OpenLevel(0);
+        Assert.Equal(new[] { "1_cup", "1_key", "1_clock", "1_hat" }, ItemsToFind(play));
+        Tap(play.GetGameObject("1_key"));
+        Assert.True(RecordManager.GetBoolRecord("UserLevelProgress0", "1_key"));
+        Assert.Equal(new[] { "1_cup", "1_clock", "1_hat" }, ItemsToFind(play));
+
+        play = OpenLevel(0);
+        Assert.Equal(new[] { "1_cup", "1_clock", "1_hat" }, ItemsToFind(play));
+    }
+
+    [Fact]
+    public void AMissShowsTheErrorMarkLocksInputAndEveryFourthPlaysAnAd()
+    {
+        SkipGuide();
+        var play = OpenLevel(0);
+        var empty = new Vector2(300, 1600);
+        Tap(empty);
+        Assert.NotNull(play.transform.Find("ErrorIcon"));
+        Tap(play.GetGameObject("1_cup"));
+        Assert.Contains("1_cup", ItemsToFind(play));
+        Run(1.5f);
+        Tap(play.GetGameObject("1_cup"));
+        Assert.DoesNotContain("1_cup", ItemsToFind(play));
+
+        for (int i = 0; i < 3; i++) { Run(1.5f); Tap(empty); }
+        Assert.True(MonoSingleton<ADEventControl>.Instance.ADisShow);
+    }
+
+    [Fact]
+    public void FindingTheLastItemUnlocksTheNextLevelWithAWaitFromTheFourthOn()
+    {
+        SkipGuide();
+        var play = OpenLevel(0);
+        foreach (var item in ItemsToFind(play)) Tap(play.GetGameObject(item));
+        Assert.Equal(1, Data.Instance.UnlockLevel);
+        Assert.True(Data.Instance.NextLevelUnlockTime < DateTime.Now);
+        Assert.NotNull(UIManager.GetUI<RedPagWindow>());
+
+        Data.Instance.UnlockLevel = 3;
+        play = OpenLevel(3);
+        foreach (var item in ItemsToFind(play)) Tap(play.GetGameObject(item));
+        Assert.Equal(4, Data.Instance.UnlockLevel);
+        Assert.True(Data.Instance.NextLevelUnlockTime > DateTime.Now.AddMinutes(9));
+    }
+
+    [Fact]
+    public void PauseRestartClearsTheLevel()
+    {
+        SkipGuide();
+        var play = OpenLevel(0);
+        Tap(play.GetGameObject("1_cup"));
+        play.GetButton("Btn_Pause").onClick.Invoke();
+        UIManager.GetUI<PauseWindow>().GetButton("Btn_Afresh").onClick.Invoke();
+        Assert.Null(UIManager.GetUI<PauseWindow>());
+        Assert.Equal(0, RecordManager.GetData("UserLevelProgress0").Count);
+        Assert.True(RunUntil(() => ItemsToFind(UIManager.GetUI<PlayWindow>()).Length == 4));
+    }
+
+    [Fact]
+    public void ADoubleTapZoomsAndADragMovesThePicture()
+    {
+        SkipGuide();
+        var play = OpenLevel(0);
+        var content = play.GetRectTransform("SV_Content");
+        Assert.Equal(Data.ScreenRate(), content.localScale.x);
+        Tap(new Vector2(300, 1600), 2);
+        Assert.Equal(1f, content.localScale.x);
+
+        var drag = new UnityEngine.EventSystems.PointerEventData { delta = new Vector2(-100, 0) };
+        var zoom = play.GetGameObject("GameArea").GetComponent<PinchZoom>();
+        zoom.OnBeginDrag(drag);
+        zoom.OnDrag(drag);
+        zoom.OnEndDrag(drag);
+        Assert.Equal(-100f, content.anchoredPosition.x);
+    }
+}
