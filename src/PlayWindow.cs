@@ -747,7 +747,7 @@ public class PlayWindow : UIWindowBase
         if (GetGameObject("Scroll_Item_Content").transform.childCount > 0)
         {
             if (GuideSyetem.Instance.IsStart) return;
-            if (!GuideIsActive())
+            if (GuideIsActive())
                 OpenTips(GetGameObject("Scroll_Item_Content").transform.GetChild(0).GetComponent<UIBase>());
         }
         else Timer.DestroyTimer(tipsWaitEvent);
