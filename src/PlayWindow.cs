@@ -695,6 +695,7 @@ public class PlayWindow : UIWindowBase
             // While the guide is on screen, tapping a list item feeds the guide instead of showing
             // a tip; "[0]" is appended to the sprite name as the guide expects.
             UIManager.GetUI<GuideWindow>().ItemName = item.GetComponent<Image>().sprite.name + "[0]";
+            MonoSingleton<Data>.Instance.MaskIconName = item.GetComponent<Image>().sprite.name;
             GuideSyetem.Instance.Next();
             return;
         }

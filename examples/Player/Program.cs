@@ -2,7 +2,8 @@
 // of game time, turns typed commands into clicks, taps, drags and text input, and prints the
 // screen as text. Commands, one a line: click NAME, toggle NAME, type NAME TEXT, tap X Y [2],
 // tap NAME [2], drag NAME DX DY, wait SECONDS, show, quit. A NAME may be a path such as
-// LevelCard2/Btn_State3; 2 makes a tap a double tap.
+// LevelCard2/Btn_State3; 2 makes a tap a double tap. A click or drag does not reach an object
+// that a raycast filter drawn above it (a guide mask) covers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -109,6 +110,12 @@ public static class Player
             var group = t.GetComponent<CanvasGroup>();
             if (group != null && !group.blocksRaycasts) throw new Exception(path + " is under a CanvasGroup that blocks no raycasts");
         }
+        var order = Windows().SelectMany(w => w.GetComponentsInChildren<Transform>()).ToList();
+        var blocker = order.Skip(order.IndexOf(go.transform) + 1).Where(t => !go.transform.IsChildOf(t))
+            .SelectMany(t => t.gameObject.GetComponents<ICanvasRaycastFilter>())
+            .FirstOrDefault(f => RectTransformUtility.RectangleContainsScreenPoint(((Component)f).transform, go.transform.position, null)
+                                 && f.IsRaycastLocationValid(go.transform.position, null));
+        if (blocker != null) throw new Exception(path + " is covered by " + ((Component)blocker).name);
         return go;
     }
 
