@@ -54,16 +54,30 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void PauseRestartClearsTheLevel()
+    public void PauseTogglesPersistRestartClearsTheLevelAndMainMenuGoesBack()
     {
         SkipGuide();
         var play = OpenLevel(0);
         Tap(play.GetGameObject("1_cup"));
         play.GetButton("Btn_Pause").onClick.Invoke();
-        UIManager.GetUI<PauseWindow>().GetButton("Btn_Afresh").onClick.Invoke();
+        var pause = UIManager.GetUI<PauseWindow>();
+        pause.GetToggle("Tgl_BG").isOn = false;
+        pause.GetToggle("Tgl_Push").isOn = false;
+        Assert.Equal("0", PlayerPrefs.GetString("MusicVolume"));
+        Assert.False(Data.Instance.Push);
+        Assert.Equal("window-pause-music2", pause.GetImage("IMG_BG").sprite.name);
+        pause.GetButton("Btn_Afresh").onClick.Invoke();
         Assert.Null(UIManager.GetUI<PauseWindow>());
         Assert.Equal(0, RecordManager.GetData("UserLevelProgress0").Count);
         Assert.True(RunUntil(() => ItemsToFind(UIManager.GetUI<PlayWindow>()).Length == 4));
+
+        UIManager.GetUI<PlayWindow>().GetButton("Btn_Pause").onClick.Invoke();
+        UIManager.GetUI<PauseWindow>().GetButton("Btn_Continue").onClick.Invoke();
+        Assert.Null(UIManager.GetUI<PauseWindow>());
+        UIManager.GetUI<PlayWindow>().GetButton("Btn_Pause").onClick.Invoke();
+        UIManager.GetUI<PauseWindow>().GetButton("Btn_GotoMain").onClick.Invoke();
+        Assert.NotNull(UIManager.GetUI<GameWindow>());
+        Assert.Null(UIManager.GetUI<PlayWindow>());
     }
 
     [Fact]
@@ -82,5 +96,30 @@ public class PlayTests : GameTest
         zoom.OnDrag(drag);
         zoom.OnEndDrag(drag);
         Assert.Equal(-100f, content.anchoredPosition.x);
+    }
+}
+
+public class NextLevelTests : GameTest
+{
+    [Fact]
+    public void TheNextLevelWaitsUntilItsTimeOrAnAd()
+    {
+        SkipGuide();
+        Data.Instance.UnlockLevel = 4;
+        Data.Instance.NextLevelUnlockTime = DateTime.Now.AddMinutes(10);
+        StartToLevelList();
+        GameStatus2.OpenSucceedWD(null);
+        UIManager.GetUI<SucceedWindow>().GetButton("Btn_GoNextLevel").onClick.Invoke();
+        var wait = UIManager.GetUI<NextLevelUnlockWindow>();
+        Assert.StartsWith("还有09:", wait.GetTextProMesh("TMP_TimeUnlock").text);
+        wait.GetButton("Btn_unlock").onClick.Invoke();
+        Assert.True(RunUntil(() => UIManager.GetUI<PlayWindow>() != null, 2));
+        Assert.Equal(4, UIManager.GetUI<PlayWindow>()._levelNum);
+
+        Data.Instance.NextLevelUnlockTime = DateTime.Now.AddMinutes(1);
+        GameStatus2.OpenNextLevelUnlockWD(null);
+        Assert.Null(UIManager.GetUI<PlayWindow>());
+        Data.Instance.NextLevelUnlockTime = DateTime.Now;
+        Assert.True(RunUntil(() => UIManager.GetUI<PlayWindow>() != null, 1));
     }
 }

@@ -24,3 +24,30 @@ public class StartTests : GameTest
         Assert.True(RunUntil(() => UIManager.GetUI<GameWindow>() != null && UIManager.GetUI<LoadingWindow>() == null));
     }
 }
+
+public class LevelListTests : GameTest
+{
+    [Fact]
+    public void EachCardShowsTheStateOfItsLevel()
+    {
+        Data.Instance.UnlockLevel = 2;
+        Data.Instance.NextLevelUnlockTime = DateTime.Now.AddMinutes(5);
+        RecordManager.SaveRecord("UserLevelProgress0", "1_cup", true);
+        var list = StartToLevelList();
+        UIBase Card(int i) => list.GetGameObject("LevelCard" + i).GetComponent<UIBase>();
+        Assert.True(Card(1).GetGameObject("State3").activeSelf);
+        Assert.Equal("25%", Card(1).GetTextProMesh("Progress_TMP").text);
+        Assert.True(Card(3).GetGameObject("State4").activeSelf);
+        Assert.StartsWith("还有04:", Card(3).GetTextProMesh("TMP_TimeUnlock").text);
+        Assert.True(Card(4).GetGameObject("State5").activeSelf);
+        Assert.False(Card(8).GetGameObject("State6").activeSelf);
+
+        Card(4).GetButton("Btn_State5").onClick.Invoke();
+        Assert.True(list.GetGameObject("Tips").activeSelf);
+        list.GetButton("Btn_GoToLevel").onClick.Invoke();
+        Assert.False(list.GetGameObject("Tips").activeSelf);
+
+        Data.Instance.UnlockLevel = 7;
+        Assert.True(StartToLevelList().GetGameObject("LevelCard8").GetComponent<UIBase>().GetGameObject("State6").activeSelf);
+    }
+}
