@@ -104,7 +104,6 @@ public class GuideWindowBase : UIWindowBase
 
     public GameObject CreateEffect(string effectName)
     {
-        if (string.IsNullOrEmpty(effectName)) return new GameObject("NoEffect");
         var effect = CreateItem(effectName, m_uiRoot).gameObject;
         effects.Add(effect);
         return effect;

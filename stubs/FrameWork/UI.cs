@@ -157,19 +157,20 @@ public class UIBase : MonoBehaviour
 
     public static implicit operator GameObject(UIBase ui) => ui.gameObject;
 
-    /// <summary>The nearest object of that name below this one, inactive ones included.</summary>
+    /// <summary>The nearest object of that name below this one, inactive ones included. Objects are
+    /// indexed when first asked for, so one taken out of the tree later is still found.</summary>
     public GameObject GetGameObject(string name)
     {
-        if (found.TryGetValue(name, out var hit) && hit != null && hit.transform.IsChildOf(transform)) return hit;
+        if (found.TryGetValue(name, out var hit) && hit != null) return hit;
         var queue = new Queue<Transform>();
         queue.Enqueue(transform);
         while (queue.Count > 0)
         {
             var t = queue.Dequeue();
-            if (t.name == name) return found[name] = t.gameObject;
+            if (!found.TryGetValue(t.name, out var known) || known == null) found[t.name] = t.gameObject;
             foreach (Transform c in t) queue.Enqueue(c);
         }
-        throw new KeyNotFoundException($"{this.name} has no object {name}");
+        return found.TryGetValue(name, out hit) && hit != null ? hit : throw new KeyNotFoundException($"{this.name} has no object {name}");
     }
 
     public Button GetButton(string name) => GetGameObject(name).GetComponent<Button>();
