@@ -19,7 +19,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         protected Action<AsyncOperationHandle> completed;
         public AsyncOperationStatus Status { get; internal set; }
         public float PercentComplete { get; internal set; }
-        public bool IsDone => isDone;
         public event Action<AsyncOperationHandle> Completed { add { if (isDone) value(this); else completed += value; } remove { completed -= value; } }
 
         internal AsyncOperationHandle(Func<AsyncOperationHandle, bool> step) { this.step = step; }

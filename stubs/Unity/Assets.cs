@@ -112,9 +112,7 @@ namespace UnityEngine
 
     public class CanvasGroup : Behaviour
     {
-        public float alpha = 1;
         public bool blocksRaycasts = true;
-        public bool interactable = true;
     }
 
     public interface ICanvasRaycastFilter

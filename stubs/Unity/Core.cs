@@ -148,7 +148,6 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public void StopAllCoroutines() { foreach (var c in Engine.coroutines.Where(c => c.owner == this)) c.done = true; }
 
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal void Call(string method)
