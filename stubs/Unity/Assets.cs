@@ -130,11 +130,7 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(1, 1);
-        public override bool OverlapPoint(Vector2 point)
-        {
-            Vector3 s = transform.lossyScale, c = transform.position;
-            return Math.Abs(point.x - c.x) <= Math.Abs(size.x * s.x) / 2 && Math.Abs(point.y - c.y) <= Math.Abs(size.y * s.y) / 2;
-        }
+        public override bool OverlapPoint(Vector2 point) => RectTransformUtility.Covers(transform, size, point);
     }
 
     public static class Physics2D
@@ -149,10 +145,13 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) => Covers(rect, rect.sizeDelta, screenPoint);
+
+        /// <summary>Whether a box of that size, scaled with the object and centred on it, holds the point.</summary>
+        internal static bool Covers(Transform t, Vector2 size, Vector2 point)
         {
-            Vector3 s = rect.lossyScale, c = rect.position;
-            return Math.Abs(screenPoint.x - c.x) <= Math.Abs(rect.sizeDelta.x * s.x) / 2 && Math.Abs(screenPoint.y - c.y) <= Math.Abs(rect.sizeDelta.y * s.y) / 2;
+            Vector3 s = t.lossyScale, c = t.position;
+            return Math.Abs(point.x - c.x) <= Math.Abs(size.x * s.x) / 2 && Math.Abs(point.y - c.y) <= Math.Abs(size.y * s.y) / 2;
         }
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
