@@ -128,7 +128,8 @@ public static class AnimSystem
             if (a.m_delayTime > 0) { a.m_delayTime -= dt; continue; }
             a.m_currentTime += dt;
             float t = a.m_totalTime <= 0 ? 1 : Mathf.Clamp01(a.m_currentTime / a.m_totalTime);
-            if (a.m_animGameObejct is null || a.m_animGameObejct != null) a.apply(a.Eased(t));
+            bool targetGone = !(a.m_animGameObejct is null) && a.m_animGameObejct == null;
+            if (!targetGone) a.apply(a.Eased(t));
             if (t < 1) continue;
             anims.Remove(a);
             a.m_callBack?.Invoke();

@@ -277,9 +277,9 @@ namespace UnityEngine
                 if (owner == null || !owner.gameObject.activeInHierarchy) { done = true; return; }
                 if (waitingOn != null || yieldFrame > 0) { if (!Ready()) return; }
                 var top = stack.Peek();
-                done = true;
-                bool more = top.MoveNext();
-                done = false;
+                bool more;
+                try { more = top.MoveNext(); }
+                catch { done = true; throw; }
                 if (!more)
                 {
                     stack.Pop();
