@@ -64,6 +64,7 @@ public class Withdraw_EndWindow : UIWindowBase
         {
             mey = 100;
         }
+        this.n = mey;
         GetTextProMesh("Tmp").text = "提现金额：" + mey + "元";
     }
     #endregion

@@ -1,7 +1,8 @@
 // Stand-in for the game's HTTP server, on 127.0.0.1 only. It answers POST /<action> with the form
 // fields NetSys sends, GET /data/total.json (the level count of the level tables under Assets/Data)
 // and GET /avatar/<name>.png. Users, saved data and cash requests live in memory, seeded from
-// seed.json beside it. Errors are {"error":"<key>"} with the keys NetSys knows.
+// seed.json beside it. Errors carry the keys NetSys knows, in the nested form that it reads:
+// {"error":"{\"error\":\"<key>\"}"}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -125,7 +126,8 @@ public class GameServer : IDisposable
     }
 
     private string Avatar(JsonNode person) => $"{BaseUrl}/avatar/{(string)person["avatar"]}.png";
-    private static string Error(string key) => "{\"error\":\"" + key + "\"}";
+    // NetSys passes every reply through NetSysInfoChange twice, so the error field is itself error JSON.
+    private static string Error(string key) => "{\"error\":\"{\\\"error\\\":\\\"" + key + "\\\"}\"}";
 
     private static void Reply(HttpListenerContext context, string text)
     {

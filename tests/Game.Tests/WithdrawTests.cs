@@ -50,13 +50,17 @@ public class WithdrawTests : GameTest
         GameStatus2.OpenWithdraw_EndWD(null);
         var form = UIManager.GetUI<Withdraw_EndWindow>();
         form.SetMoneyNumber(-1);
+        Assert.Equal("提现金额：100元", form.GetTextProMesh("Tmp").text);
+        string Tip() => UIManager.GetUI<TipsWindow>()?.GetTextProMesh("TipsTmp").text;
         form.GetInputField("AccountIPF").text = "pay@example.com";
-        form.GetInputField("NameIPF").text = "小红";
         form.GetInputField("PhoneIPF").text = "13800000000";
         form.GetButton("Button").onClick.Invoke();
-        Assert.True(RunUntil(() => UIManager.GetUI<TipsWindow>() != null, 2));
-        Assert.Equal("操作成功", UIManager.GetUI<TipsWindow>().GetTextProMesh("TipsTmp").text);
+        Assert.True(RunUntil(() => Tip() == "提交的数据有误", 2));
+        form.GetInputField("NameIPF").text = "小红";
+        form.GetButton("Button").onClick.Invoke();
+        Assert.True(RunUntil(() => Tip() == "操作成功", 2));
         var request = Server.CashRequests.Last();
         Assert.Equal(("cashcoin", "pay@example.com", "小红", "13800000000"), (request["action"], request["zfb"], request["name"], request["phone"]));
+        Assert.Equal(100, double.Parse(request["rmb"]));
     }
 }
