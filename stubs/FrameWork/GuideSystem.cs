@@ -47,12 +47,13 @@ namespace FrameWork.GuideSystem
 
         private UIWindowBase PremiseUI => UIManager.s_UIs[m_currentGuideData.premise].Last();
 
-        /// <summary>Starts at the first unfinished step when its window is the only one open.</summary>
+        /// <summary>Plays an unfinished guide from its first step when that step's window is the only
+        /// one open; a guide whose steps are all recorded is not shown again.</summary>
         public void Start()
         {
-            if (IsStart) return;
-            m_currentGuideData = m_guideData.FirstOrDefault(d => !RecordManager.GetBoolRecord(c_guideRecordName, d.m_SingleDataKey));
-            if (m_currentGuideData == null || !GuideNextCondition()) return;
+            if (IsStart || m_guideData.All(d => RecordManager.GetBoolRecord(c_guideRecordName, d.m_SingleDataKey))) return;
+            m_currentGuideData = m_guideData[0];
+            if (!GuideNextCondition()) return;
             IsStart = true;
             m_guideWindowBase = (GuideWindowBase)UIManager.OpenUIWindow(c_guideWindowName);
             GuideBehaveByUI(PremiseUI);

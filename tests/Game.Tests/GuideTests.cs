@@ -10,6 +10,24 @@ public class GuideTests : GameTest
         var play = OpenLevel(0);
         Assert.True(RunUntil(() => GuideSyetem.Instance.IsStart && GuideSyetem.Instance.GuideStage("ChooseItem"), 6));
         Assert.True(Done("Control_1") && Done("Control_2") && !Done("ChooseItem"));
+        ChooseFindAndDrag(play);
+    }
+
+    [Fact]
+    public void AGuideLeftAfterTheDemosPlaysAgainFromTheFirstStep()
+    {
+        RecordManager.SaveRecord("GuideRecord", "Control_1", true);
+        RecordManager.SaveRecord("GuideRecord", "Control_2", true);
+        var play = OpenLevel(0);
+        Assert.True(RunUntil(() => GuideSyetem.Instance.IsStart, 3));
+        Assert.True(GuideSyetem.Instance.GuideStage("Control_1"));
+        Assert.True(RunUntil(() => GuideSyetem.Instance.GuideStage("ChooseItem"), 6));
+        ChooseFindAndDrag(play);
+    }
+
+    /// <summary>The steps after the demos: choose the first list item, find it, drag the picture.</summary>
+    static void ChooseFindAndDrag(PlayWindow play)
+    {
         Assert.True(play.m_uiRoot.GetComponent<UnityEngine.CanvasGroup>().blocksRaycasts);
 
         play.GetGameObject("PlayItem0").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
