@@ -65,8 +65,9 @@ public static class UIManager
 
     public static T OpenUIWindow<T>() where T : UIWindowBase => (T)OpenUIWindow(typeof(T).Name);
 
-    /// <summary>Shows the window on top; one already open is closed and opened again, and a
-    /// GameUI window closes the other GameUI windows.</summary>
+    /// <summary>Shows the window on top of its kind: a GameUI window lies under the open Normal
+    /// windows. One already open is closed and opened again, and a GameUI window closes the other
+    /// GameUI windows.</summary>
     public static UIWindowBase OpenUIWindow(string name)
     {
         if (GetUI(name) != null) CloseUIWindow(GetUI(name));
@@ -77,6 +78,8 @@ public static class UIManager
         if (!s_UIs.ContainsKey(name)) s_UIs[name] = new List<UIWindowBase>();
         s_UIs[name].Add(ui);
         ui.transform.SetAsLastSibling();
+        int firstNormal = Root.Cast<Transform>().ToList().FindIndex(t => t.gameObject.activeSelf && t.GetComponent<UIWindowBase>()?.m_UIType == UIType.Normal);
+        if (ui.m_UIType == UIType.GameUI && firstNormal >= 0) ui.transform.SetSiblingIndex(firstNormal);
         ui.gameObject.SetActive(true);
         ui.OnOpen();
         return ui;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,9 @@ public class StartTests : GameTest
         StartGame();
         Assert.True(RunUntil(() => UIManager.GetUI<TipsWindow>() != null));
         Assert.Equal(LanguageManager.GetContentByKey("AD/NetError"), UIManager.GetUI<TipsWindow>().GetTextProMesh("TipsTmp").text);
+        Assert.True(RunUntil(() => UIManager.GetUI<GameWindow>() != null, 1));
+        var windows = UIManager.UILayerManager.UICameraList[0].m_root.Cast<Transform>().ToList();
+        Assert.True(windows.IndexOf(UIManager.GetUI<TipsWindow>().transform) > windows.IndexOf(UIManager.GetUI<GameWindow>().transform));
         Assert.True(RunUntil(() => UIManager.GetUI<GameWindow>() != null && UIManager.GetUI<LoadingWindow>() == null));
     }
 }
