@@ -1,7 +1,7 @@
 // The host: plays the engine's part. It starts the scene's bootstrap, runs frames at 30 a second
 // of game time, turns typed commands into clicks, taps, drags and text input, and prints the
 // screen as text. Commands, one a line: click NAME, toggle NAME, type NAME TEXT, tap X Y [2],
-// tap NAME [2], drag NAME DX DY, wait SECONDS, show, quit. A NAME may be a path such as
+// tap NAME [2], drag NAME DX DY, pinch NAME FACTOR, wait SECONDS, show, quit. A NAME may be a path such as
 // LevelCard2/Btn_State3; 2 makes a tap a double tap. A click or drag does not reach an object
 // that a raycast filter drawn above it (a guide mask) covers.
 using System;
@@ -75,23 +75,40 @@ public static class Player
             case "drag":
                 var parts = args[2].Split(' ');
                 var target = Find(args[1]);
-                var delta = new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture)) / 5;
-                var start = (Vector2)target.transform.position;
-                var data = new PointerEventData { position = start, pressPosition = start };
-                Input.SetTouches(new Touch { position = start, phase = TouchPhase.Began });
-                foreach (var h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
-                for (int i = 0; i < 5; i++)
-                {
-                    data.delta = delta; data.position += delta;
-                    Input.SetTouches(new Touch { position = data.position, deltaPosition = delta, phase = TouchPhase.Moved });
-                    foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
-                    Frames(1);
-                }
-                Input.SetTouches(new Touch { position = data.position, phase = TouchPhase.Ended });
-                foreach (var h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
-                Frames(1);
+                Drag(target, new[] { (Vector2)target.transform.position },
+                    new[] { new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture)) });
+                break;
+            case "pinch":
+                var pinched = Find(args[1]);
+                var centre = (Vector2)pinched.transform.position;
+                var half = new Vector2(100, 0);
+                var spread = half * (float.Parse(args[2], CultureInfo.InvariantCulture) - 1);
+                Drag(pinched, new[] { centre - half, centre + half }, new[] { -spread, spread });
                 break;
             default: throw new Exception("unknown command " + args[0]);
+        }
+    }
+
+    /// <summary>Fingers that start at the points and each move by its distance over five frames,
+    /// then lift one after the other. Each finger's drag events reach the object's handlers, as the
+    /// event system sends them for every touch.</summary>
+    static void Drag(GameObject target, Vector2[] starts, Vector2[] moves)
+    {
+        var fingers = starts.Select(s => new PointerEventData { position = s }).ToArray();
+        Input.SetTouches(starts.Select(s => new Touch { position = s, phase = TouchPhase.Began }).ToArray());
+        foreach (var finger in fingers) foreach (var h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(finger);
+        for (int i = 0; i < 5; i++)
+        {
+            for (int k = 0; k < fingers.Length; k++) { fingers[k].delta = moves[k] / 5; fingers[k].position += fingers[k].delta; }
+            Input.SetTouches(fingers.Select(f => new Touch { position = f.position, deltaPosition = f.delta, phase = TouchPhase.Moved }).ToArray());
+            foreach (var finger in fingers) foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(finger);
+            Frames(1);
+        }
+        for (int k = 0; k < fingers.Length; k++)
+        {
+            Input.SetTouches(fingers.Skip(k).Select((f, j) => new Touch { position = f.position, phase = j == 0 ? TouchPhase.Ended : TouchPhase.Stationary }).ToArray());
+            foreach (var h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(fingers[k]);
+            Frames(1);
         }
     }
 
@@ -147,30 +164,30 @@ public static class Player
         }
     }
 
+    /// <summary>Each open window, bottom first, and the active objects on the UI root outside any window.</summary>
     static void Show()
     {
-        foreach (var window in Windows())
+        foreach (Transform t in UIManager.UILayerManager.UICameraList[0].m_root)
         {
-            Console.WriteLine("== " + window.name);
-            Print(window.transform, 1);
+            if (!t.gameObject.activeSelf) continue;
+            if (t.GetComponent<UIWindowBase>() == null) { Print(t, 0); continue; }
+            Console.WriteLine("== " + t.name);
+            foreach (Transform c in t) Print(c, 1);
         }
     }
 
-    static void Print(Transform t, int depth)
+    static void Print(Transform c, int depth)
     {
-        foreach (Transform c in t)
-        {
-            if (!c.gameObject.activeSelf) continue;
-            var bits = new List<string>();
-            if (c.GetComponent<Button>() != null) bits.Add("[button]");
-            if (c.GetComponent<Text>() is Text text) bits.Add("\"" + text.text + "\"");
-            if (c.GetComponent<TMP_Text>() is TMP_Text tmp) bits.Add("\"" + tmp.text + "\"");
-            if (c.GetComponent<Toggle>() is Toggle toggle) bits.Add(toggle.isOn ? "[on]" : "[off]");
-            if (c.GetComponent<Slider>() is Slider slider) bits.Add($"[{slider.value:0.00}]");
-            if (c.GetComponent<InputField>() is InputField input) bits.Add("[" + input.text + "]");
-            if (c.GetComponent<Image>() is Image image && image.sprite != null) bits.Add("<" + image.sprite.name + ">");
-            Console.WriteLine(new string(' ', depth * 2) + c.name + (bits.Count > 0 ? " " + string.Join(" ", bits) : ""));
-            Print(c, depth + 1);
-        }
+        if (!c.gameObject.activeSelf) return;
+        var bits = new List<string>();
+        if (c.GetComponent<Button>() != null) bits.Add("[button]");
+        if (c.GetComponent<Text>() is Text text) bits.Add("\"" + text.text + "\"");
+        if (c.GetComponent<TMP_Text>() is TMP_Text tmp) bits.Add("\"" + tmp.text + "\"");
+        if (c.GetComponent<Toggle>() is Toggle toggle) bits.Add(toggle.isOn ? "[on]" : "[off]");
+        if (c.GetComponent<Slider>() is Slider slider) bits.Add($"[{slider.value:0.00}]");
+        if (c.GetComponent<InputField>() is InputField input) bits.Add("[" + input.text + "]");
+        if (c.GetComponent<Image>() is Image image && image.sprite != null) bits.Add("<" + image.sprite.name + ">");
+        Console.WriteLine(new string(' ', depth * 2) + c.name + (bits.Count > 0 ? " " + string.Join(" ", bits) : ""));
+        foreach (Transform child in c) Print(child, depth + 1);
     }
 }

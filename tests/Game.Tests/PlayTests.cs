@@ -96,6 +96,18 @@ public class PlayTests : GameTest
         zoom.OnDrag(drag);
         zoom.OnEndDrag(drag);
         Assert.Equal(-100f, content.anchoredPosition.x);
+
+        // Two fingers 200 apart move to 500: the picture zooms by 2.5, and the end of the pinch
+        // springs it back to the largest zoom.
+        Input.SetTouches(new Touch { position = new Vector2(290, 1200), deltaPosition = new Vector2(-150, 0), phase = TouchPhase.Moved },
+                         new Touch { position = new Vector2(790, 1200), deltaPosition = new Vector2(150, 0), phase = TouchPhase.Moved });
+        zoom.OnDrag(drag);
+        Assert.Equal(2.5f, content.localScale.x, 3);
+        zoom.OnEndDrag(drag);
+        Input.SetTouches();
+        Run(0.5f);
+        Assert.Equal(2f, content.localScale.x, 3);
+        Assert.Equal(-100f, content.anchoredPosition.x);
     }
 }
 
