@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// 广告事件控制: plays a rewarded video through the SDK and calls back once it has ended.
+/// Plays a rewarded video through the SDK and calls back once it has ended.
 /// </summary>
 public class ADEventControl : MonoSingleton<ADEventControl>
 {
@@ -22,7 +22,7 @@ public class ADEventControl : MonoSingleton<ADEventControl>
     }
 
     /// <summary>
-    /// Gets the next video ready for a screen of that width.
+    /// Loads the next rewarded video through the SDK.
     /// </summary>
     public void InitReceiveAD(int width)
     {

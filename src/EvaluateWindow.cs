@@ -1,5 +1,5 @@
 /// <summary>
-/// 评价界面: asks the player to rate the game; the button closes it.
+/// Asks the player to rate the game; the button closes it.
 /// </summary>
 public class EvaluateWindow : UIWindowBase
 {

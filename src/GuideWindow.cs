@@ -1,5 +1,6 @@
 /// <summary>
-/// 引导界面. ItemName, when set, names the picture item that the next guide step points at.
+/// The guide's window. ItemName, when set, names the picture item that the next guide step
+/// points at.
 /// </summary>
 public class GuideWindow : GuideWindowBase
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 本地推送: whether the phone's local notifications are on follows Data.Push.
+/// Whether the phone's local notifications are on follows Data.Push.
 /// </summary>
 public static class LocalNotificationContorl
 {

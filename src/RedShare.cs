@@ -1,14 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// 分享图: prepares the picture that the share window hands to the SDK.
+/// Prepares the picture that the share window hands to the SDK.
 /// </summary>
 public class RedShare : MonoSingleton<RedShare>
 {
     public Camera _camera;
 
     /// <summary>
-    /// Makes the share camera once, then captures the screen into NetSys.sspath.
+    /// Has NetSys make the share camera once, then captures the screen into NetSys.sspath.
     /// </summary>
     public void InitShareImg()
     {

@@ -8,7 +8,7 @@ public delegate void TouchCallBack(Collider2D item, Vector3 finger);
 public enum E_TouchAction{ Tap1, Tap2, Pinching,  DragEnd2, DragBeginDown }
 
 /// <summary>
-/// 触摸控制: turns touches into E_TouchAction events. A tap that no second tap follows within
+/// Turns touches into E_TouchAction events. A tap that no second tap follows within
 /// c_doubleTapTime raises Tap1 with its screen point and the collider under it (or null); a second
 /// tap near the first raises Tap2; two fingers raise Pinching.
 /// </summary>

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// 缩放: a two-finger pinch scales the content; when it ends the scale springs back between the
-/// fitted scale and maxScale.
+/// A two-finger pinch scales the content; when it ends the scale springs back between the fitted
+/// scale and maxScale.
 /// </summary>
 public class Zoom : MonoBehaviour
 {

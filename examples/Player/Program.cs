@@ -47,7 +47,6 @@ public static class Player
             case "show": Show(); break;
             case "click":
                 var button = Find(args[1]).GetComponent<Button>() ?? throw new Exception(args[1] + " is no button");
-                if (!button.interactable) throw new Exception(args[1] + " is not interactable");
                 button.onClick.Invoke();
                 Frames(1);
                 break;

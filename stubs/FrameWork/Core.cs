@@ -73,7 +73,6 @@ public static class GlobalEvent
     public static void AddEvent(string key, EventHandle handle, bool isUseOnce = false) => Add(key, handle, isUseOnce);
     public static void AddEvent(Enum key, EventHandle handle, bool isUseOnce = false) => Add(key, handle, isUseOnce);
     public static void RemoveEvent(string key) => events.Remove(key);
-    public static void RemoveEvent(Enum key) => events.Remove(key);
     public static void RemoveEvent(string key, EventHandle handle) => Remove(key, handle);
     public static void RemoveEvent(Enum key, EventHandle handle) => Remove(key, handle);
     public static void DispatchEvent(string key, params object[] args) => Dispatch(key, args);

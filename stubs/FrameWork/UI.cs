@@ -156,8 +156,6 @@ public class UIBase : MonoBehaviour
     private readonly Dictionary<string, GameObject> found = new Dictionary<string, GameObject>();
     private readonly List<(Button button, UnityEngine.Events.UnityAction action)> clicks = new List<(Button, UnityEngine.Events.UnityAction)>();
     private readonly Dictionary<string, List<UIBase>> items = new Dictionary<string, List<UIBase>>();
-    private readonly HashSet<GameObject> guideObjects = new HashSet<GameObject>();
-
     public static implicit operator GameObject(UIBase ui) => ui.gameObject;
 
     /// <summary>The nearest object of that name below this one, inactive ones included. Objects are
@@ -278,11 +276,11 @@ public class UIBase : MonoBehaviour
 
     public void TipsShow(string text) => UIManager.Tips(text);
 
-    public void SetGuideMode(string objName, GuideModeType mode) => guideObjects.Add(GetGameObject(objName));
+    public void SetGuideMode(string objName, GuideModeType mode) { }
     public GameObject GetGuideFixGameObject(string objName) => GetGameObject(objName);
+    public void SetItemGuideMode(string itemName, GuideModeType mode) { }
 
     /// <summary>itemName is "name[i]": the i-th item of that name, counting from 0.</summary>
-    public void SetItemGuideMode(string itemName, GuideModeType mode) => guideObjects.Add(GetGuideDynamicCreateItem(itemName));
     public GameObject GetGuideDynamicCreateItem(string itemName)
     {
         int open = itemName.LastIndexOf('[');
@@ -290,7 +288,7 @@ public class UIBase : MonoBehaviour
         int index = int.Parse(itemName.Substring(open + 1).TrimEnd(']'));
         return items[name].Where(i => i != null).ElementAt(index).gameObject;
     }
-    public void ClearGuideModel() => guideObjects.Clear();
+    public void ClearGuideModel() { }
 }
 
 public class UIWindowBase : UIBase

@@ -16,10 +16,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     public class AsyncOperationHandle : AsyncOperation
     {
         readonly Func<AsyncOperationHandle, bool> step;
-        protected Action<AsyncOperationHandle> completed;
         public AsyncOperationStatus Status { get; internal set; }
         public float PercentComplete { get; internal set; }
-        public event Action<AsyncOperationHandle> Completed { add { if (isDone) value(this); else completed += value; } remove { completed -= value; } }
 
         internal AsyncOperationHandle(Func<AsyncOperationHandle, bool> step) { this.step = step; }
         protected internal override bool Advance()
@@ -29,17 +27,16 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             if (Status == AsyncOperationStatus.None) Status = AsyncOperationStatus.Succeeded;
             return isDone = true;
         }
-        protected internal override void Finish() => completed?.Invoke(this);
     }
 
     public class AsyncOperationHandle<TObject> : AsyncOperationHandle
     {
         Action<AsyncOperationHandle<TObject>> typedCompleted;
         public TObject Result { get; internal set; }
-        public new event Action<AsyncOperationHandle<TObject>> Completed { add { if (isDone) value(this); else typedCompleted += value; } remove { typedCompleted -= value; } }
+        public event Action<AsyncOperationHandle<TObject>> Completed { add { if (isDone) value(this); else typedCompleted += value; } remove { typedCompleted -= value; } }
 
         internal AsyncOperationHandle(Func<AsyncOperationHandle, bool> step) : base(step) { }
-        protected internal override void Finish() { base.Finish(); typedCompleted?.Invoke(this); }
+        protected internal override void Finish() => typedCompleted?.Invoke(this);
     }
 }
 

@@ -20,10 +20,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, name = texture.name };
+            new Sprite { rect = rect, name = texture.name };
     }
 
     public enum TextureFormat { RGB24, RGBA32 }
@@ -45,18 +44,8 @@ namespace UnityEngine
             return new Texture2D(Read(16), Read(20)) { name = name };
         }
 
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            var from = RenderTexture.active ?? throw new InvalidOperationException("No active RenderTexture");
-            for (int y = 0; y < Math.Min(height - destY, (int)source.height); y++)
-            for (int x = 0; x < Math.Min(width - destX, (int)source.width); x++)
-            for (int c = 0; c < 3; c++)
-            {
-                int sx = (int)source.x + x, sy = (int)source.y + y;
-                if (sx < from.width && sy < from.height)
-                    rgb[((destY + y) * width + destX + x) * 3 + c] = from.pixels[(sy * from.width + sx) * 3 + c];
-            }
-        }
+        /// <summary>There is no renderer, so there is nothing to read: the pixels stay blank.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
 
         public byte[] EncodeToPNG()
@@ -95,9 +84,7 @@ namespace UnityEngine
     public class RenderTexture : Object
     {
         public static RenderTexture active;
-        public int width, height;
-        internal byte[] pixels;
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; pixels = new byte[width * height * 3]; }
+        public RenderTexture(int width, int height, int depth) { }
     }
 
     /// <summary>There is no renderer: Render leaves the target texture as it is.</summary>
@@ -190,11 +177,10 @@ namespace UnityEngine
         {
             if (!File.Exists(path)) return null;
             string name = Path.GetFileNameWithoutExtension(path);
-            if (type == typeof(Sprite) || type == typeof(Texture2D))
+            if (type == typeof(Sprite))
             {
                 var tex = Texture2D.FromPng(File.ReadAllBytes(path), name);
-                if (tex == null) return null;
-                return type == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)) : tex;
+                return tex == null ? null : Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             }
             if (type == typeof(TextAsset)) return new TextAsset { text = File.ReadAllText(path), name = name };
             if (type == typeof(GameObject)) return new GameObject(name) { prefab = new View(File.ReadAllText(path)) };
@@ -205,10 +191,9 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-        static readonly Dictionary<Type, string[]> endings = new Dictionary<Type, string[]>
+        static readonly Dictionary<Type, string> endings = new Dictionary<Type, string>
         {
-            { typeof(GameObject), new[] { ".json" } }, { typeof(Sprite), new[] { ".png" } },
-            { typeof(Texture2D), new[] { ".png" } }, { typeof(TextAsset), new[] { ".json", ".txt" } },
+            { typeof(GameObject), ".json" }, { typeof(Sprite), ".png" }, { typeof(TextAsset), ".json" },
         };
 
         /// <summary>Assets/Resources/name with the ending of its kind; null when there is none.</summary>
@@ -216,13 +201,10 @@ namespace UnityEngine
         {
             var key = typeof(T).Name + ":" + name;
             if (cache.TryGetValue(key, out var hit)) return (T)hit;
-            if (!endings.TryGetValue(typeof(T), out var ends)) return null;
-            foreach (var end in ends)
-            {
-                var asset = AssetFiles.LoadAsset(typeof(T), AssetFiles.PathOf(Path.Combine("Assets", "Resources", name + end)));
-                if (asset != null) return (T)(cache[key] = asset);
-            }
-            return null;
+            if (!endings.TryGetValue(typeof(T), out var end)) return null;
+            var asset = AssetFiles.LoadAsset(typeof(T), AssetFiles.PathOf(Path.Combine("Assets", "Resources", name + end)));
+            if (asset != null) cache[key] = asset;
+            return (T)asset;
         }
     }
 
@@ -265,8 +247,6 @@ namespace UnityEngine
                 if (n["active"] != null && !(bool)n["active"]) go.SetActive(false);
                 if (n["size"] is JArray size) go.transform.sizeDelta = new Vector2((float)size[0], (float)size[1]);
                 if (n["pos"] is JArray pos) go.transform.anchoredPosition = new Vector2((float)pos[0], (float)pos[1]);
-                if (n["scale"] != null) go.transform.localScale = Vector3.one * (float)n["scale"];
-                if (n["tag"] != null) go.tag = (string)n["tag"];
                 foreach (var c in n["comp"] ?? new JArray()) go.AddComponent(FindType((string)c));
             }
             for (int i = 0; i < order.Count; i++)
@@ -293,7 +273,6 @@ namespace UnityEngine
                 foreach (var item in value) list.Add(Resolve((string)item, type.GetGenericArguments()[0], made));
                 v = list;
             }
-            else if (type == typeof(Sprite)) v = Resources.Load<Sprite>((string)value);
             else if (type == typeof(Vector2)) v = new Vector2((float)value[0], (float)value[1]);
             else if (value.Type == JTokenType.String && (typeof(Object).IsAssignableFrom(type))) v = Resolve((string)value, type, made);
             else v = value.ToObject(type);

@@ -21,7 +21,6 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => base.GetHashCode();
 
@@ -58,7 +57,6 @@ namespace UnityEngine
         public RectTransform transform { get; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -119,9 +117,7 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public RectTransform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         internal override void DestroyNow()
         {
@@ -228,7 +224,6 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta;
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 
     public class YieldInstruction { }
@@ -250,13 +245,13 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        readonly IEnumerator routine;
         object waitingOn;
         float resumeAt;
         int yieldFrame;
         internal bool done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; }
 
         bool Ready()
         {
@@ -265,7 +260,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= resumeAt;
                 case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= resumeAt;
                 case AsyncOperation op: return op.isDone;
-                case Coroutine c: return c.done;
                 default: return Time.frameCount > yieldFrame;
             }
         }
@@ -273,28 +267,17 @@ namespace UnityEngine
         /// <summary>Runs the routine up to its next yield, if what it waits on is ready.</summary>
         internal void Step()
         {
-            while (!done)
-            {
-                if (owner == null || !owner.gameObject.activeInHierarchy) { done = true; return; }
-                if (waitingOn != null || yieldFrame > 0) { if (!Ready()) return; }
-                var top = stack.Peek();
-                bool more;
-                try { more = top.MoveNext(); }
-                catch { done = true; throw; }
-                if (!more)
-                {
-                    stack.Pop();
-                    if (stack.Count == 0) { done = true; return; }
-                    waitingOn = null; yieldFrame = 0;
-                    continue;
-                }
-                waitingOn = top.Current;
-                yieldFrame = Time.frameCount;
-                if (waitingOn is IEnumerator nested) { stack.Push(nested); waitingOn = null; yieldFrame = 0; continue; }
-                if (waitingOn is WaitForSeconds w) resumeAt = Time.time + w.seconds;
-                if (waitingOn is WaitForSecondsRealtime r) resumeAt = Time.realtimeSinceStartup + r.seconds;
-                return;
-            }
+            if (done) return;
+            if (owner == null || !owner.gameObject.activeInHierarchy) { done = true; return; }
+            if ((waitingOn != null || yieldFrame > 0) && !Ready()) return;
+            bool more;
+            try { more = routine.MoveNext(); }
+            catch { done = true; throw; }
+            if (!more) { done = true; return; }
+            waitingOn = routine.Current;
+            yieldFrame = Time.frameCount;
+            if (waitingOn is WaitForSeconds w) resumeAt = Time.time + w.seconds;
+            if (waitingOn is WaitForSecondsRealtime r) resumeAt = Time.realtimeSinceStartup + r.seconds;
         }
     }
 }

@@ -178,7 +178,6 @@ namespace UnityEngine
     {
         static Touch[] current = new Touch[0];
         public static int touchCount => current.Length;
-        public static Touch[] touches => current;
         public static Touch GetTouch(int index) => current[index];
 
         /// <summary>Host-facing: the touches of the next frame.</summary>

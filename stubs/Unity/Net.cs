@@ -19,7 +19,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] data = new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
     }
 
     public class DownloadHandlerTexture : DownloadHandler

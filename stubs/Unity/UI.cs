@@ -25,7 +25,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg) { foreach (var c in calls.ToList()) c(arg); }
     }
@@ -42,7 +41,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData
     {
         public Vector2 position;
-        public Vector2 pressPosition;
         public Vector2 delta;
     }
 }
@@ -63,21 +61,15 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 40;
     }
 
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable = true;
-    }
-
-    public class Button : Selectable
+    public class Button : UIBehaviour
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class Toggle : Selectable
+    public class Toggle : UIBehaviour
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
@@ -110,13 +102,13 @@ namespace UnityEngine.UI
         internal readonly List<Toggle> toggles = new List<Toggle>();
     }
 
-    public class Slider : Selectable
+    public class Slider : UIBehaviour
     {
         private float v;
         public float value { get => v; set => v = Mathf.Clamp01(value); }
     }
 
-    public class InputField : Selectable
+    public class InputField : UIBehaviour
     {
         public class OnChangeEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged = new OnChangeEvent();
@@ -132,12 +124,11 @@ namespace UnityEngine.UI
         public RectTransform content;
         public MovementType movementType = MovementType.Elastic;
         public bool vertical = true;
-        public bool horizontal = true;
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData)
         {
-            var d = new Vector2(horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0);
+            var d = new Vector2(eventData.delta.x, vertical ? eventData.delta.y : 0);
             var next = content.anchoredPosition + d;
             content.anchoredPosition = movementType == MovementType.Clamped ? Limit(next) : next;
             OnScrolled();

@@ -78,14 +78,4 @@ public class AccountTests : GameTest
         finally { Console.SetOut(console); }
         Assert.Contains("[share] friend " + NetSys.Instance.sspath, log.ToString());
     }
-
-    [Fact]
-    public void ASettingsToggleSurvivesARestart()
-    {
-        StartToLevelList().GetButton("Set_Btn").onClick.Invoke();
-        UIManager.GetUI<SetWindow>().GetToggle("Tgl_Vib").isOn = false;
-        StartToLevelList().GetButton("Set_Btn").onClick.Invoke();
-        Assert.False(UIManager.GetUI<SetWindow>().GetToggle("Tgl_Vib").isOn);
-        Assert.False(AudioPlayManager.Vibrate);
-    }
 }

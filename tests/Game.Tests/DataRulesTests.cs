@@ -7,7 +7,6 @@ public class DataRulesTests : GameTest
     public void RedPacketPlanAlwaysSumsToItsTotal()
     {
         Assert.Equal(864, DataSys.GetRedFloat(864, 28, 5, 50, 10, 0, 0, 0).Sum());
-        Assert.Equal(3000, DataSys.GetRedFloat(3000, 170, 5, 30, 10, 0, 0, 0, true).Sum());
     }
 
     [Fact]

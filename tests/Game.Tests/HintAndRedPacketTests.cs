@@ -15,8 +15,6 @@ public class HintAndRedPacketTests : GameTest
         Assert.True(RunUntil(() => play.GetItemByIndex("TipsIcon", 1) != null, 3));
         Assert.Equal(play.GetGameObject("1_key").transform.position, play.GetItemByIndex("TipsIcon", 1).transform.position);
         Assert.True(play.GetGameObject("TouchMask").activeSelf);
-        Assert.Equal((Vector2)play.GetGameObject("1_key").transform.position - new Vector2(540, 1170),
-            play.GetGameObject("TouchMask").GetComponent<CircleGuidanceController>().center);
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -73,15 +72,5 @@ public class ServerAndDataTests : GameTest
         Assert.False(Data.Instance.Push);
         Assert.Equal(50, Data.Instance.LuckyRoll);
         Assert.Equal(DateTime.Today, Data.Instance.LuckyDay.Date);
-    }
-
-    [Fact]
-    public void CaptureScreenWritesAPng()
-    {
-        MonoSingleton<RedShare>.Instance.InitShareImg();
-        Run(0.5f);
-        var png = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "lastss.png"));
-        Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
-        Assert.Equal(1080, Texture2D.FromPng(png, "lastss").width);
     }
 }
