@@ -1,9 +1,9 @@
 // The host: plays the engine's part. It starts the scene's bootstrap, runs frames at 30 a second
 // of game time, turns typed commands into clicks, taps, drags and text input, and prints the
 // screen as text. Commands, one a line: click NAME, toggle NAME, type NAME TEXT, tap X Y [2],
-// tap NAME [2], drag NAME DX DY, pinch NAME FACTOR, wait SECONDS, show, quit. A NAME may be a path such as
-// LevelCard2/Btn_State3; 2 makes a tap a double tap. A click or drag does not reach an object
-// that a raycast filter drawn above it (a guide mask) covers.
+// tap NAME [2], drag NAME DX DY, pinch NAME FACTOR, wait SECONDS, show, quit. A NAME may be a
+// path such as LevelCard2/Btn_State3; 2 makes a tap a double tap. A click or drag does not reach
+// an object that a raycast filter drawn above it (a guide mask) covers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

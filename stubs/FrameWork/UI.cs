@@ -156,6 +156,7 @@ public class UIBase : MonoBehaviour
     private readonly Dictionary<string, GameObject> found = new Dictionary<string, GameObject>();
     private readonly List<(Button button, UnityEngine.Events.UnityAction action)> clicks = new List<(Button, UnityEngine.Events.UnityAction)>();
     private readonly Dictionary<string, List<UIBase>> items = new Dictionary<string, List<UIBase>>();
+
     public static implicit operator GameObject(UIBase ui) => ui.gameObject;
 
     /// <summary>The nearest object of that name below this one, inactive ones included. Objects are
