@@ -66,13 +66,13 @@ public class Data : MonoSingleton<Data>
     {
         get
         {
-            // A default DateTime works as "not loaded yet". The text compared here depends on the
-            // culture, and the saved value is parsed back with DateTime.Parse in the same culture.
-            if (randomRefreshTime.ToString() == "0001/1/1 0:00:00")
+            // A default DateTime works as "not loaded yet". The saved value is written and parsed back
+            // with DateTime.Parse in the current culture.
+            if (randomRefreshTime == default(DateTime))
             {
                 randomRefreshTime =
                     DateTime.Parse(RecordManager.GetStringRecord(m_userdataName, m_RandomRefreshTime,
-                        "0001/1/1 0:00:00"));
+                        default(DateTime).ToString()));
             }
 
             return randomRefreshTime;
@@ -123,11 +123,11 @@ public class Data : MonoSingleton<Data>
     {
         get
         {
-            if (nextLevelUnlockTime.ToString() == "0001/1/1 0:00:00")
+            if (nextLevelUnlockTime == default(DateTime))
             {
                 nextLevelUnlockTime =
                     DateTime.Parse(RecordManager.GetStringRecord(m_userdataName, m_NextLevelUnlockTime,
-                        "0001/1/1 0:00:00"));
+                        default(DateTime).ToString()));
             }
 
             return nextLevelUnlockTime;
@@ -354,9 +354,9 @@ public class Data : MonoSingleton<Data>
     {
         get
         {
-            if (saveTime.ToString() == "0001/1/1 0:00:00")
+            if (saveTime == default(DateTime))
             {
-                saveTime = DateTime.Parse(RecordManager.GetStringRecord(m_userdataName, m_SaveTime, "0001/1/1 0:00:00"));
+                saveTime = DateTime.Parse(RecordManager.GetStringRecord(m_userdataName, m_SaveTime, default(DateTime).ToString()));
                 // LastTime takes the value saved on disk, read before any new save.
                 LastTime = saveTime;
             }
@@ -379,9 +379,9 @@ public class Data : MonoSingleton<Data>
     {
         get
         {
-            if (luckyDay.ToString() == "0001/1/1 0:00:00")
+            if (luckyDay == default(DateTime))
             {
-                luckyDay = DateTime.Parse(RecordManager.GetStringRecord(m_userdataName, m_LuckyrollRefreshName, "0001/1/1 0:00:00"));
+                luckyDay = DateTime.Parse(RecordManager.GetStringRecord(m_userdataName, m_LuckyrollRefreshName, default(DateTime).ToString()));
             }
 
             return luckyDay;

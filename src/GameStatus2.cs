@@ -6,6 +6,7 @@ using UnityEngine.UI;
 public class GameStatus2 : IApplicationStatus
 {
     private TimerCallBack back;
+    private TimerEvent closeTimer;
 
     public override void OnEnterStatus()
     {
@@ -91,8 +92,9 @@ public class GameStatus2 : IApplicationStatus
             UIManager.CloseUIWindow<NetDataLoadingWindow>(true);
         }
 
-        // Resets the stored callback, so a delayed call queued by OpenNetDataLoading finds a no-op
-        // here afterwards.
+        // Cancels the delayed close queued by OpenNetDataLoading, so it cannot close a window
+        // opened again later.
+        if (closeTimer != null) Timer.DestroyTimer(closeTimer);
         back = CloseLoading;
     }
 
@@ -103,7 +105,7 @@ public class GameStatus2 : IApplicationStatus
         //延迟调用
         back = CloseNetDataLoading;
         // If no CloseNetLoading event arrives, the window closes itself after 10 seconds.
-        Timer.DelayCallBack(10f, back);
+        closeTimer = Timer.DelayCallBack(10f, back);
     }
 
     private void CloseLoading(params object[] objs)

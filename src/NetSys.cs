@@ -105,6 +105,7 @@ public class NetSys : MonoSingleton<NetSys>
 
         }
 
+        webRequest.Dispose();
 
     }
 
@@ -122,9 +123,9 @@ public class NetSys : MonoSingleton<NetSys>
     }
 
     public void SavePlayerLevelData() {
-        // Skipped when offline; the saved level is always 1 whatever the player reached.
+        // Skipped when offline; the saved level is the number of the unlocked level.
         if (code != null) {
-            netLevelSave = new NetLevelSaveData(1);
+            netLevelSave = new NetLevelSaveData(Data.Instance.UnlockLevel + 1);
             string data = JsonMapper.ToJson(netLevelSave);
             SaveData(data);
         }
@@ -156,14 +157,13 @@ public class NetSys : MonoSingleton<NetSys>
         StartCoroutine(GetPicData(callBack));
     }
     /// <summary>
-    /// Only HTTP errors are checked, so on a network error the empty body goes to the JSON parser
-    /// and may throw inside the coroutine.
+    /// On an HTTP or network error only the error is logged and the callback does not run.
     /// </summary>
     private IEnumerator GetPicData(CallBackNetDel<ToTal> callBack)
     {
         UnityWebRequest wr = UnityWebRequest.Get("https://levels.example/data/total.json");
         yield return wr.SendWebRequest();
-        if (wr.isHttpError)
+        if (wr.isHttpError || wr.isNetworkError)
         {
             Debug.Log("DownLoadError:" + wr.error);
         }
@@ -173,6 +173,7 @@ public class NetSys : MonoSingleton<NetSys>
             callBack(totalData);
 
         }
+        wr.Dispose();
     }
 
     //Red
@@ -213,9 +214,9 @@ public class NetSys : MonoSingleton<NetSys>
         for (int i = 0; i < invitedata.gotlist.Length; i++)
         {
 
-            // float.Parse uses the current culture and throws on a non-numeric hongbao, which
-            // would stop before the loading overlay is closed.
-            list_userdata.Add(new UserData(invitedata.gotlist[i].nickname, float.Parse(invitedata.gotlist[i].hongbao), invitedata.gotlist[i].avatarurl, true));
+            // float.Parse reads the server's decimal point whatever the culture, and throws on a
+            // non-numeric hongbao, which would stop before the loading overlay is closed.
+            list_userdata.Add(new UserData(invitedata.gotlist[i].nickname, float.Parse(invitedata.gotlist[i].hongbao, System.Globalization.CultureInfo.InvariantCulture), invitedata.gotlist[i].avatarurl, true));
 
         }
         for (int i = 0; i < invitedata.waitlist.Length; i++)
@@ -322,6 +323,7 @@ public class NetSys : MonoSingleton<NetSys>
         }
         else
             e.Invoke();
+        webRequest.Dispose();
     }
 
     void Tips_Net(string str)
@@ -393,6 +395,7 @@ public class NetSys : MonoSingleton<NetSys>
         // Written even if ReadPixels threw, in which case the PNG holds blank pixels.
         byte[] bytes = png.EncodeToPNG();
         File.WriteAllBytes(sspath, bytes);
+        Destroy(png);
     }
 
     #endregion
@@ -403,13 +406,12 @@ public class NetSys : MonoSingleton<NetSys>
     /// <param name="text"></param>
     public string NetSysInfoChange(string text)
     {
-        // Any reply text containing "error", even inside normal data, is parsed as an Error
-        // object; a reply without an error field returns null, which callers treat as a network
-        // failure.
-        if (text.Contains("error"))
+        // A JSON object reply containing "error" is parsed as an Error object; one without an
+        // error field, or any other text, is returned as it is.
+        if (text.Contains("error") && text.StartsWith("{"))
         {
             Error errinfo = JsonMapper.ToObject<Error>(text);
-            return errinfo.error;
+            return errinfo.error ?? text;
         }
         return text;
     }
@@ -442,6 +444,7 @@ public class NetSys : MonoSingleton<NetSys>
 
         }
 
+        webRequest.Dispose();
 
     }
     IEnumerator NetCashWay(string action, WWWForm formData, Dictionary<string, string> warn, bool TipsBank = false)
@@ -471,6 +474,7 @@ public class NetSys : MonoSingleton<NetSys>
             else
                 Tips_Net(LanguageManager.GetContentByKey("AD/NetError"));
         }
+        webRequest.Dispose();
     }
 
 

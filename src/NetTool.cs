@@ -38,6 +38,7 @@ public class NetTool : MonoSingleton<NetTool>
                 if (!_netImag.ContainsKey(url))
                     _netImag.Add(url, sprite);
             }
+            wr.Dispose();
         }
     }
 
@@ -69,6 +70,7 @@ public class NetTool : MonoSingleton<NetTool>
                 image.sprite = sprite;
                 GlobalEvent.DispatchEvent(EvenStr, null);
             }
+            wr.Dispose();
         }
         
     }

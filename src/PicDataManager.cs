@@ -40,6 +40,8 @@ public class PicDataManager : MonoSingleton<PicDataManager>
                         {
                             AllPic.Add(name, obj.Result);
                         }
+                        else
+                            Addressables.Release(obj);
                         // Adds 20 to the loading progress for every sprite that loads, including
                         // repeat loads of a name not yet cached.
                         Data.Instance.DataLoading += 20;
@@ -56,6 +58,7 @@ public class PicDataManager : MonoSingleton<PicDataManager>
                         break;
                     case AsyncOperationStatus.Failed:
                         Debug.LogError("Sprite load failed.");
+                        Addressables.Release(obj);
                         break;
                 }
             };

@@ -45,8 +45,8 @@ public class PlayerStatusChange : MonoSingleton<PlayerStatusChange>
     public void LoadStartGame()
     {
         weChatLogin = LoginStartGame;
-        // Added on every call and never removed, so repeated logins run LoginStartGame more than
-        // once per reply.
+        // Removed before it is added, so repeated logins run LoginStartGame once per reply.
+        DKWeChatListener.WeChatLoginEvent -= weChatLogin;
         DKWeChatListener.WeChatLoginEvent += weChatLogin;
         GlobalEvent.DispatchEvent(EVT.OpenNetLoading);
         DKWeChatUtils.Login();

@@ -39,7 +39,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
         public string url;
@@ -51,6 +51,7 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         HttpContent body;
         Task<HttpResponseMessage> sending;
+        HttpResponseMessage reply;
 
         public UnityWebRequest(string url) { this.url = url; }
 
@@ -69,7 +70,7 @@ namespace UnityEngine.Networking
         {
             try
             {
-                var reply = sending.GetAwaiter().GetResult();
+                reply = sending.GetAwaiter().GetResult();
                 responseCode = (long)reply.StatusCode;
                 downloadHandler.data = reply.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 if (isHttpError) error = "HTTP/1.1 " + responseCode;
@@ -79,6 +80,13 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
                 error = e.GetBaseException().Message;
             }
+        }
+
+        /// <summary>Frees the request body and the reply.</summary>
+        public void Dispose()
+        {
+            body?.Dispose();
+            reply?.Dispose();
         }
 
         static string MapHost(string address)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +21,20 @@ public class AccountTests : GameTest
         Assert.True(PlayStutes.isOnline);
         Assert.Equal("wx-code-1", PlayerPrefs.GetString("usercode"));
         Assert.Equal("小明", UIManager.GetUI<SetWindow>().GetText("Txt_Name").text);
+
+        UIManager.GetUI<SetWindow>().GetButton("Btn_Outline").onClick.Invoke();
+        UIManager.GetUI<OutOnlineWindow>().GetButton("TrueBtn").onClick.Invoke();
+        var log = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            LogIn(UIManager.GetUI<GameWindow>());
+            Assert.True(RunUntil(() => NetSys.Instance.userInfo != null, 2));
+            Run(0.5f);
+        }
+        finally { Console.SetOut(console); }
+        Assert.Single(Regex.Matches(log.ToString(), "server: info "));
 
         StartToLevelList();
         Assert.True(RunUntil(() => NetSys.Instance.userInfo != null, 2));

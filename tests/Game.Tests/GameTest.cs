@@ -46,6 +46,7 @@ public abstract class GameTest : IDisposable
         foreach (var name in new[] { "pSDData", "jsonLevelData", "localJsonLevelData" })
             typeof(PathData).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, null);
         GuideSyetem.Instance = null;
+        typeof(DKWeChatListener).GetField("WeChatLoginEvent", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
     }
 

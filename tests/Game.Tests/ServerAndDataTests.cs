@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -13,6 +14,7 @@ public class ServerAndDataTests : GameTest
         net.code = "wx-code-1";
         object total = null, read = null, info = null, records = null, agreement = null, privacy = null;
         bool pinged = false;
+        Data.Instance.UnlockLevel = 2;
         net.SavePlayerLevelData();
         Run(0.2f);
         net.ReadData(d => read = d);
@@ -25,13 +27,19 @@ public class ServerAndDataTests : GameTest
         net.GetTxtPrivacyPolicy(d => privacy = d);
         net.NetworkPing(() => pinged = true);
         Run(0.2f);
-        Assert.Equal("{\"level\":\"1\"}", read);
+        Assert.Equal("{\"level\":\"3\"}", read);
         Assert.Equal(7, ((ToTal)total).levels);
         Assert.Equal(new[] { 1, 5, 10, 50 }, ((LoadCoinCashInfo)info).list);
         Assert.Equal("1", ((LoadCashRecordList)records).list.Last().rmb);
         Assert.StartsWith("用户协议", (string)agreement);
         Assert.StartsWith("隐私政策", (string)privacy);
         Assert.True(pinged);
+
+        net.SaveData("{\"note\":\"no error\"}");
+        Run(0.2f);
+        net.ReadData(d => read = d);
+        Run(0.2f);
+        Assert.Equal("{\"note\":\"no error\"}", read);
     }
 
     [Fact]
@@ -72,5 +80,24 @@ public class ServerAndDataTests : GameTest
         Assert.False(Data.Instance.Push);
         Assert.Equal(50, Data.Instance.LuckyRoll);
         Assert.Equal(DateTime.Today, Data.Instance.LuckyDay.Date);
+    }
+
+    [Fact]
+    public void SavedTimesAreReadBackInAnEnglishCulture()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        var unlock = DateTime.Now.AddMinutes(10);
+        Data.Instance.NextLevelUnlockTime = unlock;
+        Data.Instance.RandomRefreshTime = unlock;
+        Data.Instance.LuckyDay = DateTime.Now;
+        Data.Instance.LuckyRoll = 7;
+        string saved = Data.Instance.SaveTime.ToString();
+
+        Engine.Reset();
+        Assert.Equal(7, Data.Instance.LuckyRoll);
+        Assert.Equal(unlock.ToString(), Data.Instance.NextLevelUnlockTime.ToString());
+        Assert.Equal(unlock.ToString(), Data.Instance.RandomRefreshTime.ToString());
+        Assert.Equal(saved, Data.Instance.SaveTime.ToString());
+        Assert.Equal(saved, Data.Instance.LastTime.ToString());
     }
 }
