@@ -358,6 +358,7 @@ public class GameStatus2 : IApplicationStatus
         {
             UIManager.OpenUIWindow<PlayWindow>().SetLevel(Data.Instance.RandomRefreshLevel);
             Data.Instance.RandomRefreshLevelUnlock = true;
+            Data.Instance.RandomRefreshTime = DateTime.Now.AddHours(12);
         });
     }
 

@@ -91,7 +91,7 @@ public class GameWindow : UIWindowBase
     {
         if (NetSys.I.userInfo == null)
             return;
-        NetTool.I.GetImage(NetSys.I.userInfo.avatarurl, GetImage("HandImg"));
+        StartCoroutine(NetTool.I.GetImage(NetSys.I.userInfo.avatarurl, GetImage("HandImg")));
     }
     private void ViewScroll()
     {
@@ -294,7 +294,7 @@ public class GameWindow : UIWindowBase
                     // bounds excludes the upper value, so the final level index is never chosen.
                     Data.I.RandomRefreshLevel = UnityEngine.Random.Range(Mathf.Max(PathData.AllJsonLevelData().data.Count - 10, Data.I.UnlockLevel), PathData.AllJsonLevelData().data.Count - 1);
                 }
-                while ((_baseRandomRefreshLevel == Data.I.RandomRefreshLevel) && (Data.I.UnlockLevel != (PathData.AllJsonLevelData().data.Count - 1)));
+                while ((_baseRandomRefreshLevel == Data.I.RandomRefreshLevel) && (Data.I.UnlockLevel < (PathData.AllJsonLevelData().data.Count - 2)));
 
             }
             catch (System.Exception) { }
@@ -307,8 +307,8 @@ public class GameWindow : UIWindowBase
         // Timer text and card state are refreshed at most about twice a second, not every frame.
         if (time > 0.5f)
         {
-            RefreshTimeEvent();
             ChangeCard();
+            RefreshTimeEvent();
             time = 0;
         }
 

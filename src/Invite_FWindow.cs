@@ -32,9 +32,10 @@ public class Invite_FWindow : UIWindowBase
         GetTextProMesh("MoneyTxt").text = _money.ToString() + "<size=60>元";
         GetTextProMesh("BtnTxt").text = "邀请好友领取红包（" + _num.ToString() + "/5）";
         StartCoroutine(NetTool.I.GetImage(NetSys.I.userInfo.avatarurl, GetImage("HandImg")));
-        // Avatars are added under each slot on every refresh and none are removed first.
+        // The avatars of an earlier refresh are removed from each slot before new ones are added.
         for (int i = 0; i < Mathf.Min(list_userdata.Count, 5); i++)
         {
+            foreach (Transform old in GetImage("AddPoint" + i).transform) Destroy(old.gameObject);
             GameObject userImg = GameObject.Instantiate(ResourceManager.Load<GameObject>("UserFG"));
             userImg.transform.SetParent(GetImage("AddPoint" + i).transform, false);
             userImg.transform.Find("Image/HandImg").GetComponent<Coffee.UIExtensions.UIEffect>().effectFactor = list_userdata[i].inactive ? 0 : 1;
@@ -62,6 +63,7 @@ public class Invite_FWindow : UIWindowBase
         // float.Parse throws if hongbao is not numeric.
         _money = float.Parse(NetSys.I.userInfo.hongbao);
         _num = 0;
+        GrayPoint = 0;
         for (int i = 0; i < Mathf.Min(_list_hand.Count, 5); i++)
         {
             if (_list_hand[i].inactive)

@@ -51,8 +51,7 @@ public class Invite_TWindow : UIWindowBase
             state = 3;
         }
         _countSprite = 0;
-        // Reads index 0, so an empty list throws here.
-        if (list_userdata[0].usesprite != null)
+        if (list_userdata.Count > 0 && list_userdata[0].usesprite != null)
         {
             GlobalEvent.DispatchEvent(EVT.CloseNetLoading);
 
@@ -61,12 +60,12 @@ public class Invite_TWindow : UIWindowBase
     }
 
     /// <summary>
-    /// Downloads the sprites one at a time, each finished download calling back in here; the loop
-    /// stops at Count - 1, so the last entry is never loaded before View runs.
+    /// Downloads the sprites one at a time, each finished download calling back in here, then runs
+    /// View.
     /// </summary>
     void NetLoad()
     {
-        if (_countSprite < list_userdata.Count - 1)
+        if (_countSprite < list_userdata.Count)
         {
             string url = list_userdata[_countSprite].Usersprite;
             StartCoroutine(Load(url));
@@ -95,6 +94,7 @@ public class Invite_TWindow : UIWindowBase
             Sprite mysprite = Sprite.Create(tx, new Rect(0, 0, tx.width, tx.height), new Vector2(0, 0));
             list_userdata[_countSprite].usesprite = mysprite;
         }
+        wr.Dispose();
         _countSprite++;
         NetLoad();
     }
@@ -152,6 +152,9 @@ public class Invite_TWindow : UIWindowBase
             switch (state)
             {
                 case 1:
+                    Tips(str);
+                    break;
+                case 2:
                     Tips("提现审核中");
                     break;
                 default:
@@ -192,11 +195,11 @@ public class Invite_TWindow : UIWindowBase
         item.transform.Find("Mask/ImgHand").GetComponent<Coffee.UIExtensions.UIEffect>().effectFactor = useList.inactive ? 0 : 1;
         item.transform.Find("NameTxt").GetComponent<UnityEngine.UI.Text>().text = useList.name;
         item.transform.Find("StateTxt").GetComponent<TMPro.TextMeshProUGUI>().text = useList.inactive ? "<color=#FF3B30><size=48>" + useList.money.ToString("f2") + "元</size></color>" : "<color=#55CC10><size=48>下载App，登录激活!</size></color>";
+        // Rows are recycled, so the share handler is cleared before it is re-added to avoid
+        // stacking or staying on an activated friend's row.
+        item.transform.Find("StateTxt").transform.GetComponent<Button>().onClick.RemoveAllListeners();
         if (!useList.inactive)
         {
-            // Rows are recycled, so the share handler is cleared before it is re-added to avoid
-            // stacking.
-            item.transform.Find("StateTxt").transform.GetComponent<Button>().onClick.RemoveAllListeners();
             item.transform.Find("StateTxt").transform.GetComponent<Button>().onClick.AddListener(ShareEvent);
 
         }

@@ -20,7 +20,7 @@ public class LoadingWindow : UIWindowBase
 
     public override void OnRefresh()
     {
-        SetImageSprite(GetImage("LanguageTxt"), PlayStutes.isChinese? "loading-cn": "loading-cn");
+        SetImageSprite(GetImage("LanguageTxt"), PlayStutes.isChinese? "loading-cn": "loading-en");
     }
 
     IEnumerator UpdateCatalog()
@@ -48,6 +48,7 @@ public class LoadingWindow : UIWindowBase
                     Debug.Log(string.Format("update {0}", key));
                 }
             }
+            Addressables.Release(updateHandle);
         }
         Addressables.Release( handler);
         DownData();
@@ -57,8 +58,8 @@ public class LoadingWindow : UIWindowBase
         var handle = Addressables.DownloadDependenciesAsync("Local");
         PathData.LocalReadData();
         //后台更新
-        Addressables.DownloadDependenciesAsync("NetUpdata");
-        Addressables.DownloadDependenciesAsync("NetUpdata2");
+        Addressables.DownloadDependenciesAsync("NetUpdata", true);
+        Addressables.DownloadDependenciesAsync("NetUpdata2", true);
         StartCoroutine(StartLoading(handle));
     }
     IEnumerator StartLoading(AsyncOperationHandle isOperation)

@@ -79,7 +79,7 @@ public class LuckyWindow : UIWindowBase
         if (Data.Instance.LuckyRoll != 0)
             Data.Instance.LuckyRoll--;
         //恢复到原始状态
-        GetGameObject("Dial").transform.rotation.Set(0, 0, 0, 0);
+        GetGameObject("Dial").transform.rotation = Quaternion.identity;
         _isPause = false;
         int random = 0;
         var rotNum = GetRandPersonalityType(Progress(Data.Instance.Progress), 100);

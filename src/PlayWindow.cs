@@ -109,10 +109,9 @@ public class PlayWindow : UIWindowBase
 
     public override void Liuhai()
     {
-        // Both operands are ints, so this is integer division and b is a whole number; on a
-        // portrait screen such as 2340/1080 it is 2, which falls outside the range and returns
-        // early.
-        var b = Screen.height / Screen.width;
+        // The height to width ratio; a tall portrait screen such as 2340/1080 (2.17) falls
+        // outside the range and returns early.
+        var b = (float)Screen.height / Screen.width;
         if (b < 0.55 || b > 1.8) return;
 
         GetRectTransform("TapBG").sizeDelta -= new Vector2(0, 75);
@@ -273,8 +272,8 @@ public class PlayWindow : UIWindowBase
             b;
 
         item.GetComponent<UIBase>().GetGameObject("A_Tips").SetActive(false);
-        // A listener is added on every refresh of a recycled cell, so a cell that is reused
-        // several times carries several tip listeners.
+        // A recycled cell drops its old tip listener before the new one is added.
+        item.GetComponent<Button>().onClick.RemoveAllListeners();
         item.GetComponent<Button>().onClick.AddListener(() => { OpenTips(item.GetComponent<UIBase>()); });
 
         //记录物体

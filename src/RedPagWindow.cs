@@ -167,11 +167,12 @@ public class RedPagWindow : UIWindowBase
             }
             _callBack = null;
         }
-        // _AddCoin keeps its last value across opens. Any nonzero value spawns a Red2 item on
-        // every close.
+        // A nonzero amount spawns a Red2 item, and is cleared so that a later close without a
+        // reward spawns none.
         MonoSingleton<Data>.Instance.RedPagIconAdd = _AddCoin;
         if (_AddCoin != 0)
             CreateItem("Red2", UIManager.UILayerManager.UICameraList[0].m_root.gameObject, true); 
+        _AddCoin = 0;
     }
     #endregion
     #endregion

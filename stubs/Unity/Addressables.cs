@@ -84,7 +84,7 @@ namespace UnityEngine.AddressableAssets
         }
 
         /// <summary>Reads one file of the label a frame, so PercentComplete rises as they arrive.</summary>
-        public static AsyncOperationHandle DownloadDependenciesAsync(object label)
+        public static AsyncOperationHandle DownloadDependenciesAsync(object label, bool autoReleaseHandle = false)
         {
             var files = new List<string>();
             foreach (var entry in (JArray)Catalog["labels"]?[label.ToString()] ?? new JArray())

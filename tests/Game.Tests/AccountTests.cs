@@ -75,6 +75,19 @@ public class AccountTests : GameTest
         Assert.True(RunUntil(() => UIManager.GetUI<Invite_TWindow>() != null, 2));
         Assert.True(RunUntil(() => UIManager.GetUI<Invite_TWindow>().GetGameObject("FriendContent").transform.childCount == 6, 2));
         Assert.Equal("125.00<size=60>元", UIManager.GetUI<Invite_TWindow>().GetTextProMesh("MoneyTxt").text);
+
+        NetSys.Instance.RedCash("pay@example.com", "小明", "13800000000");
+        Run(0.5f);
+        try
+        {
+            UIManager.GetUI<Invite_TWindow>().CloseThisWindow();
+            list.GetButton("Invite_Btn").onClick.Invoke();
+            Assert.True(RunUntil(() => UIManager.GetUI<Invite_TWindow>()?.GetTextProMesh("StateTxt").text == "<size=60>提现审核中！", 3));
+            UIManager.GetUI<Invite_TWindow>().GetButton("Btn2WithDraw").onClick.Invoke();
+            Assert.Equal("提现审核中", UIManager.GetUI<Invite_TWindow>().GetTextProMesh("TxtTips").text);
+            Assert.Null(UIManager.GetUI<Withdraw_EndWindow>());
+        }
+        finally { Server.CashRequests.RemoveAll(r => r["action"] == "hbcash"); }
     }
 
     [Fact]

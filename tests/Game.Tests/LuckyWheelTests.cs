@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class LuckyWheelTests : GameTest
@@ -27,6 +28,8 @@ public class LuckyWheelTests : GameTest
         Data.Instance.Progress = 99;
         UIManager.GetUI<RedPagWindow>()?.CloseThisWindow();
         wheel.GetButton("BtnOpenLuck").onClick.Invoke();
+        Assert.True(RunUntil(() => Data.Instance.LuckyRoll == 48, 3));
+        Assert.True(wheel.GetGameObject("Dial").transform.localEulerAngles.z < 10);
         Run(8);
         Assert.NotNull(UIManager.GetUI<RedPagWindow>());
         Assert.Equal(99, Data.Instance.Progress);

@@ -19,6 +19,15 @@ public class PlayTests : GameTest
     }
 
     [Fact]
+    public void OnAScreenTallerThanSixteenByNineTheTopBarKeepsItsRoomForTheNotch()
+    {
+        SkipGuide();
+        Screen.height = 2100;
+        try { Assert.Equal(200, OpenLevel(0).GetRectTransform("TapBG").sizeDelta.y); }
+        finally { Screen.height = 2340; }
+    }
+
+    [Fact]
     public void AMissShowsTheErrorMarkLocksInputAndEveryFourthPlaysAnAd()
     {
         SkipGuide();

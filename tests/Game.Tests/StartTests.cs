@@ -13,6 +13,10 @@ public class StartTests : GameTest
         var cards = UIManager.GetUI<GameWindow>().GetGameObject("Content").transform;
         Assert.Equal(7 + 2, cards.childCount);
         Assert.Equal("关卡1", UIManager.GetUI<GameWindow>().GetGameObject("LevelCard1").GetComponent<UIBase>().GetTextProMesh("TMP_LevelCar0").text);
+
+        PlayStutes.isChinese = false;
+        try { Assert.Equal("loading-en", UIManager.OpenUIWindow<LoadingWindow>().GetImage("LanguageTxt").sprite.name); }
+        finally { PlayStutes.isChinese = true; }
     }
 
     [Fact]
@@ -53,5 +57,23 @@ public class LevelListTests : GameTest
 
         Data.Instance.UnlockLevel = 7;
         Assert.True(StartToLevelList().GetGameObject("LevelCard8").GetComponent<UIBase>().GetGameObject("State6").activeSelf);
+    }
+
+    [Fact]
+    public void TheBonusLevelStaysOpenAfterItsAdUntilItsTwelveHoursEnd()
+    {
+        Data.Instance.UnlockLevel = 5;
+        Data.Instance.RandomRefreshLevel = 5;
+        StartToLevelList().GetButton("Btn_Level").onClick.Invoke();
+        Assert.True(RunUntil(() => UIManager.GetUI<PlayWindow>()?._levelNum == 5, 5));
+        GameStatus2.OpenGameWD(null);
+        Run(1);
+        Assert.True(Data.Instance.RandomRefreshLevelUnlock);
+        Assert.True(Data.Instance.RandomRefreshTime > DateTime.Now.AddHours(11));
+
+        Data.Instance.RandomRefreshTime = DateTime.Now.AddSeconds(-1);
+        Run(1);
+        Assert.False(Data.Instance.RandomRefreshLevelUnlock);
+        Assert.Equal(5, Data.Instance.RandomRefreshLevel);
     }
 }
