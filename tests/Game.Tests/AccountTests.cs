@@ -13,6 +13,17 @@ public class AccountTests : GameTest
         UIManager.GetUI<WXTipsWindow>().GetButton("Btn_InOnline").onClick.Invoke();
     }
 
+    /// <summary>What the game and the server stand-in print while the action runs.</summary>
+    static string ConsoleDuring(Action action)
+    {
+        var log = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
     [Fact]
     public void LoginFillsTheUserAndLogoutForgetsIt()
     {
@@ -24,17 +35,13 @@ public class AccountTests : GameTest
 
         UIManager.GetUI<SetWindow>().GetButton("Btn_Outline").onClick.Invoke();
         UIManager.GetUI<OutOnlineWindow>().GetButton("TrueBtn").onClick.Invoke();
-        var log = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(log);
-        try
+        string log = ConsoleDuring(() =>
         {
             LogIn(UIManager.GetUI<GameWindow>());
             Assert.True(RunUntil(() => NetSys.Instance.userInfo != null, 2));
             Run(0.5f);
-        }
-        finally { Console.SetOut(console); }
-        Assert.Single(Regex.Matches(log.ToString(), "server: info "));
+        });
+        Assert.Single(Regex.Matches(log, "server: info "));
 
         StartToLevelList();
         Assert.True(RunUntil(() => NetSys.Instance.userInfo != null, 2));
@@ -99,11 +106,7 @@ public class AccountTests : GameTest
         Run(0.5f);
         Assert.True(File.Exists(NetSys.Instance.sspath));
         UIManager.GetUI<Invite_TWindow>().GetButton("BtnShare").onClick.Invoke();
-        var log = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(log);
-        try { UIManager.GetUI<ShareWindow>().GetButton("WXBtn").onClick.Invoke(); }
-        finally { Console.SetOut(console); }
-        Assert.Contains("[share] friend " + NetSys.Instance.sspath, log.ToString());
+        string log = ConsoleDuring(() => UIManager.GetUI<ShareWindow>().GetButton("WXBtn").onClick.Invoke());
+        Assert.Contains("[share] friend " + NetSys.Instance.sspath, log);
     }
 }
